@@ -15,7 +15,7 @@ public class SanctionPageTests
     private static readonly DateTime Monday = DateTime.Today.AddDays(DateTime.Today.DayOfWeek == DayOfWeek.Sunday ? -6 : 1 - (int)DateTime.Today.DayOfWeek);
 
     // An approver (1) over two applicants (2 reports to him and is sanctioned by him; 3 is sanctioned by 4); 5 is someone else's.
-    private static readonly string Company =
+    internal static readonly string Company =
         "INSERT INTO Org_Levels VALUES (1, 0, 'Company'), (2, 1, 'Department'), (3, 0, 'Other company');" +
         "INSERT INTO UserGroups VALUES (1, 'Approver');" +
         "INSERT INTO Employees (Employee_Id, Employee_Code_Id, Employee_Name, EmailId, LevelID, Category, Type, ReportingTo, SanctionAuthority, UserGroup_Id) VALUES " +
@@ -37,7 +37,7 @@ public class SanctionPageTests
         return Monday.AddDays(days).ToString("yyyy-MM-dd");
     }
 
-    private static string Application(int id, int employee, int day, string status, int processed = 0)
+    internal static string Application(int id, int employee, int day, string status, int processed = 0)
     {
         return string.Format("INSERT INTO CompressedWorkHours_Application (CWH_App_Id, Employee_Id, ApplicationDate, FromDate, ToDate, CompressedWorkHour, Reason, Status, IsProcessed) VALUES ({0}, {1}, '{2}', '{2}', '{3}', '10', 'Reason {0}', '{4}', {5});",
             id, employee, Day(day), Day(day + 3), status, processed);
@@ -72,7 +72,7 @@ public class SanctionPageTests
         return string.Join(",", dt.Select("SelectedRecords = 1").Select(row => row["CWH_App_Id"].ToString()));
     }
 
-    private string Application(int id)
+    private string Stored(int id)
     {
         return Convert.ToString(site.Sql("SELECT Status || '|' || IFNULL(Remarks, '') || '|' || IFNULL(SanctionedBy, '') || '|' || CompressedWorkHour FROM CompressedWorkHours_Application WHERE CWH_App_Id = " + id));
     }
@@ -141,8 +141,8 @@ public class SanctionPageTests
         form.Fields["ctl00$MainContent$txtRemarks"] = "Fine by me";
         string html = site.Host.Run(Query("All"), form.Post("ctl00$MainContent$btnApproved"));
         Assert.Contains("alert('Saved successfully and the mail has been sent.');location.replace('TA_UI_Transactions_CompressedWorkHoursApproval.aspx');", html);
-        Assert.Equal("Approved|Fine by me|1|11", Application(1));
-        Assert.Equal("Approved|Fine by me|1|10", Application(2));
+        Assert.Equal("Approved|Fine by me|1|11", Stored(1));
+        Assert.Equal("Approved|Fine by me|1|10", Stored(2));
         string[] mails = Directory.GetFiles(Path.Combine(site.MailDir, "new")).Select(File.ReadAllText).OrderBy(mail => mail.Contains("carla")).ToArray();
         Assert.Equal(2, mails.Length);
         Assert.Matches("(?m)^To: basil@example.com\\r?$", mails[0]);
@@ -154,7 +154,7 @@ public class SanctionPageTests
         form.Fields[Grid + "ctl03$deletethis"] = "on";
         html = site.Host.Run(Query("All"), form.Post("ctl00$MainContent$btnApproved"));
         Assert.Contains("alert('The record has been already processed. Cannot modify the status.');", html);
-        Assert.Equal("Pending||", Application(7).Substring(0, 9));
+        Assert.Equal("Pending||", Stored(7).Substring(0, 9));
 
         site.Host.AppSetting("CWH_AllowedApprovalDays", (((int)DateTime.Today.DayOfWeek + 1) % 7).ToString());
         try
@@ -168,7 +168,7 @@ public class SanctionPageTests
             site.Host.AppSetting("CWH_AllowedApprovalDays", ((int)DateTime.Today.DayOfWeek).ToString());
         }
         Assert.Contains("alert('Action is allowed only on " + DateTime.Today.AddDays(1).DayOfWeek + " as per company policy.');", html);
-        Assert.Equal("Approved|Fine by me|1|11", Application(1));
+        Assert.Equal("Approved|Fine by me|1|11", Stored(1));
     }
 
     [Fact]
