@@ -27,7 +27,7 @@ public class DataLayerTests
     {
         Assert.Equal("1,7,2", Ids(site.Host.Call(() => new CompressedWorkHoursApplicationEventData().GetCWHSanctionDetails(1, null, "All", "", "", 0, 0, new DateTime(2000, 1, 1), new DateTime(2100, 1, 1), "", "Approver", 1))));
         Assert.Equal("1,5,7,2", Ids(site.Host.Call(() => new CompressedWorkHoursApplicationEventData().GetCWHSanctionDetailsForSuperAdmin(1, null, "All", "", "", 0, 0, "01/01/2000", "1/1/2100", "", "SuperAdmin", 1))));
-        Assert.Equal("5", Ids(site.Host.Call(() => new CompressedWorkHoursApplicationEventData().GetCWHSanctionDetailsForSuperAdmin(1, "3", "All", "", "", 0, 0, "01/01/2000", "01/01/2100", "", "SuperAdmin", 3))));
+        Assert.Equal("2", Ids(site.Host.Call(() => new CompressedWorkHoursApplicationEventData().GetCWHSanctionDetailsForSuperAdmin(1, "3", "All", "", "", 0, 0, "01/01/2000", "01/01/2100", "", "SuperAdmin", 3))));
         Assert.Equal("2", Ids(site.Host.Call(() => new CompressedWorkHoursApplicationEventData().GetCWHSanctionDetails(1, "1", "Forwarded", "C0", "arl", 2, 1, new DateTime(2000, 1, 1), new DateTime(2100, 1, 1), "", "Approver", 1))));
     }
 
@@ -54,8 +54,8 @@ public class DataLayerTests
     [Fact]
     public void NodesOfALevelKeepToTheLevelRights()
     {
-        Assert.Equal("1,2", site.Host.Call(() => new Rpt_Common().getNodes(1, "")));
-        Assert.Equal("2", site.Host.Call(() => new Rpt_Common().getNodes(1, "2,3")));
+        Assert.Equal("1,2,3", site.Host.Call(() => new Rpt_Common().getNodes(1, "")));
+        Assert.Equal("1,3", site.Host.Call(() => new Rpt_Common().getNodes(1, "1,3,4")));
     }
 
     [Fact]

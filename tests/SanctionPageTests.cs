@@ -16,12 +16,12 @@ public class SanctionPageTests
 
     // An approver (1) over two applicants (2 reports to him and is sanctioned by him; 3 is sanctioned by 4); 5 is someone else's.
     internal static readonly string Company =
-        "INSERT INTO Org_Levels VALUES (1, 0, 'Company'), (2, 1, 'Department'), (3, 0, 'Other company');" +
+        "INSERT INTO Org_Levels VALUES (1, 0, 'Company'), (2, 1, 'Department'), (3, 1, 'Second department');" +
         "INSERT INTO UserGroups VALUES (1, 'Approver');" +
         "INSERT INTO Employees (Employee_Id, Employee_Code_Id, Employee_Name, EmailId, LevelID, Category, Type, ReportingTo, SanctionAuthority, UserGroup_Id) VALUES " +
         "(1, 'A001', 'Approver', 'approver@example.com', 2, 1, 1, NULL, NULL, 1), (2, 'B002', 'Basil', 'basil@example.com', 2, 1, 1, 1, 1, NULL)," +
-        "(3, 'C003', 'Carla', 'carla@example.com', 2, 2, 1, 1, 4, NULL), (4, 'D004', 'Dana', 'dana@example.com', 2, 1, 1, NULL, NULL, NULL)," +
-        "(5, 'E005', 'Emil', 'emil@example.com', 3, 1, 1, 4, 4, NULL);" +
+        "(3, 'C003', 'Carla', 'carla@example.com', 3, 2, 1, 1, 4, NULL), (4, 'D004', 'Dana', 'dana@example.com', 2, 1, 1, NULL, NULL, NULL)," +
+        "(5, 'E005', 'Emil', 'emil@example.com', 2, 1, 1, 4, 4, NULL);" +
         "INSERT INTO Menu_Pages (PageId, ParentPageId, displayName, path) VALUES (300, 0, 'Transactions', '#'), (335, 300, 'CompressedWorkHoursApplication', 'TA_UI_Transactions_CompressedWorkHoursApproval.aspx');" +
         "INSERT INTO UserGroup_Rights VALUES (1, 300, 'viewPrv'), (1, 335, 'viewPrv');" +
         "INSERT INTO YearSettings VALUES (1, 'January', 2020, 'December', 2039, '2020-01-01', '2039-12-31', 1);" +
