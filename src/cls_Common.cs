@@ -26,7 +26,6 @@ public class cls_Common
     public void menu(string menuName, string pageId)
     {
         HttpContext.Current.Session["ActiveMenu"] = menuName;
-        HttpContext.Current.Session["ActivePageId"] = pageId;
     }
 
     public DataSet getUserMenu(int parentPageId, short userGroupId, string demoType)
