@@ -17,15 +17,8 @@ public static class SqliteHelper
     /// <summary>Runs a query; parameters come as name, value pairs ("@Id", 5).</summary>
     public static DataSet Query(string sql, params object[] parameters)
     {
-        using (SqliteConnection connection = Open())
-        {
-            return Query(connection, sql, parameters);
-        }
-    }
-
-    public static DataSet Query(SqliteConnection connection, string sql, params object[] parameters)
-    {
         DataSet ds = new DataSet();
+        using (SqliteConnection connection = Open())
         using (SqliteDataAdapter adapter = new SqliteDataAdapter(Command(connection, sql, parameters)))
         {
             adapter.Fill(ds);
