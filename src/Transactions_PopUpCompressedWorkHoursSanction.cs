@@ -983,7 +983,7 @@ namespace ASP {
                         }
                         if (isProcessed)
                         {
-                            Message2(rm.GetString("Msg_TheRecordhasbeenalreadyprocessedCannotModifytheStatus", ci));
+                            MessageAndReload(rm.GetString("Msg_TheRecordhasbeenalreadyprocessedCannotModifytheStatus", ci));
                         }
                     }
                 }
@@ -1414,7 +1414,7 @@ namespace ASP {
             RegisterStartupScript("setScript", script);
         }
 
-        private void Message2(string messageContent)
+        private void MessageAndReload(string messageContent)
         {
             string script = "<script language='javascript' type='text/javascript'>";
             script = script + "alert('" + messageContent + "');";
