@@ -663,7 +663,7 @@ namespace ASP {
                 TimeSpan slidingExpiration = new TimeSpan(0, 0, HttpContext.Current.Session.Timeout, 0, 0);
                 HttpContext.Current.Cache.Remove("ActiveYearSetting");
                 HttpContext.Current.Cache.Insert("ActiveYearSetting", "", null, DateTime.MaxValue, slidingExpiration, CacheItemPriority.NotRemovable, null);
-                Session["SearchFromDate"] = Convert.ToDateTime(DateTime.Now.ToShortDateString()).ToString(Session["MDateFormat"].ToString());
+                Session["SearchFromDate"] = DateTime.Today.ToString(Session["MDateFormat"].ToString());
             }
         }
 
@@ -698,7 +698,7 @@ namespace ASP {
             int parentCompanyId = 0;
             if (dsParentLevels != null && dsParentLevels.Tables[0].Rows.Count > 0)
             {
-                parentCompanyId = Convert.ToInt32(dsParentLevels.Tables[0].Rows[0]["LevelID"].ToString());
+                parentCompanyId = Convert.ToInt32(dsParentLevels.Tables[0].Rows[0]["LevelID"]);
             }
             return parentCompanyId;
         }
@@ -904,13 +904,10 @@ namespace ASP {
                     StringWriter xmlWriter = new StringWriter();
                     dtSelected.WriteXml(xmlWriter);
                     DataSet dsResult = objCompressedWorkHoursEventData.UpdateCompressedWorkHoursSanction_Group(Status, strRemarks, Convert.ToInt32(Session["EmpAutoId"]), xmlWriter.ToString());
-                    DataTable dtSession = (DataTable)Session["DataCompressedWorkHoursSanction"];
-                    dtSession.DefaultView.RowFilter = "SelectedRecords=1";
-                    DataTable dtMailRows = dtSession.DefaultView.ToTable();
-                    dtSession.DefaultView.RowFilter = string.Empty;
-                    DataSet dsMail = new DataSet();
-                    dsMail.Tables.Add(dtMailRows.Copy());
-                    for (int i = 0; i < dsMail.Tables[0].Rows.Count; i++)
+                    dtSanction.DefaultView.RowFilter = "SelectedRecords=1";
+                    DataTable dtMail = dtSanction.DefaultView.ToTable();
+                    dtSanction.DefaultView.RowFilter = string.Empty;
+                    for (int i = 0; i < dtMail.Rows.Count; i++)
                     {
                         int intCWHId = 0;
                         string strEmployeeId = string.Empty;
@@ -920,8 +917,7 @@ namespace ASP {
                         string strScheduleOut = string.Empty;
                         string strRequiredWorkHours = string.Empty;
                         string strReason = string.Empty;
-                        DataRow row = dsMail.Tables[0].Rows[i];
-                        DataTable dtMail = dsMail.Tables[0];
+                        DataRow row = dtMail.Rows[i];
                         if (dtMail.Columns.Contains("CWH_App_Id"))
                         {
                             intCWHId = Convert.ToInt32(row["CWH_App_Id"]);
@@ -944,16 +940,8 @@ namespace ASP {
                         string strParentId = Convert.ToString(dsInserted.Tables[0].Rows[0]["ParentID"]);
                         string strCWHEmailId = Convert.ToString(dsInserted.Tables[0].Rows[0]["EmailId"]);
                         string strFormattedDate = FormatDateSafe(strEntryDate, gstrDateFormat);
-                        string strFormattedScheduleIn = FormatDateSafe(strScheduleIn, gstrDateFormat);
-                        string strFormattedScheduleOut = FormatDateSafe(strScheduleOut, gstrDateFormat);
-                        if (strFormattedScheduleIn != strScheduleIn)
-                        {
-                            strScheduleIn = strFormattedScheduleIn;
-                        }
-                        if (strFormattedScheduleOut != strScheduleOut)
-                        {
-                            strScheduleOut = strFormattedScheduleOut;
-                        }
+                        strScheduleIn = FormatDateSafe(strScheduleIn, gstrDateFormat);
+                        strScheduleOut = FormatDateSafe(strScheduleOut, gstrDateFormat);
                         strEmailIdSanctioningAuthority = string.Empty;
                         if (dsEmailIdOfSanctionAuthority != null && dsEmailIdOfSanctionAuthority.Tables.Count > 0 && dsEmailIdOfSanctionAuthority.Tables[0].Rows.Count > 0 && dsEmailIdOfSanctionAuthority.Tables[0].Rows[0]["EmailId"] != DBNull.Value)
                         {
@@ -1248,7 +1236,7 @@ namespace ASP {
         protected void gdCompressedWorkHoursSanctionView_PageIndexChanging(object sender, GridViewPageEventArgs e)
         {
             gdCompressedWorkHoursSanctionView.PageIndex = e.NewPageIndex;
-            gdCompressedWorkHoursSanctionView.DataSource = (DataTable)Session["DataCompressedWorkHoursSanction"];
+            gdCompressedWorkHoursSanctionView.DataSource = Session["DataCompressedWorkHoursSanction"];
             gdCompressedWorkHoursSanctionView.DataBind();
             CheckBox chkAll = (CheckBox)gdCompressedWorkHoursSanctionView.HeaderRow.Cells[0].FindControl("checkall");
             chkAll.Checked = Convert.ToBoolean(Session["SelectAllStatus"]);
@@ -1259,10 +1247,9 @@ namespace ASP {
             DateTime monday, friday;
             GetCurrentWeekBounds(out monday, out friday);
             CheckBox chkSelect = (CheckBox)sender;
-            Label lblId = new Label();
-            lblId.Text = ((Label)chkSelect.FindControl("lblCompressedWorkHoursId")).Text.ToString();
+            string strId = ((Label)chkSelect.FindControl("lblCompressedWorkHoursId")).Text;
             DataTable dtSanction = (DataTable)Session["DataCompressedWorkHoursSanction"];
-            DataRow[] matchingRows = dtSanction.Select("CWH_App_Id = " + lblId.Text);
+            DataRow[] matchingRows = dtSanction.Select("CWH_App_Id = " + strId);
             if (matchingRows.Length > 0)
             {
                 string strStatus = Convert.ToString(matchingRows[0]["Status"]).Trim();
