@@ -242,7 +242,7 @@ namespace ASP {
         {
             DateTime today = DateTime.Today;
             int dayOfWeek = (int)today.DayOfWeek;
-            monday = today.AddDays(dayOfWeek == 0 ? -6 : -(dayOfWeek - 1));
+            monday = today.AddDays(dayOfWeek == (int)DayOfWeek.Sunday ? -6 : -(dayOfWeek - 1));
             friday = monday.AddDays(4);
         }
 
@@ -269,7 +269,7 @@ namespace ASP {
             string allowedDays = ConfigurationManager.AppSettings["CWH_AllowedApprovalDays"];
             if (string.IsNullOrWhiteSpace(allowedDays))
             {
-                return today == 1 || today == 2;
+                return today == (int)DayOfWeek.Monday || today == (int)DayOfWeek.Tuesday;
             }
             int day;
             foreach (string part in allowedDays.Split(','))
