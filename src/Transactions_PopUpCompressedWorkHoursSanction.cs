@@ -1274,40 +1274,33 @@ namespace ASP {
 
         protected void grv_CheckAll_CheckedChanged(object sender, EventArgs e)
         {
-            try
+            DateTime monday, friday;
+            GetCurrentWeekBounds(out monday, out friday);
+            bool isChecked = ((CheckBox)sender).Checked;
+            DataTable dtSanction = (DataTable)Session["DataCompressedWorkHoursSanction"];
+            foreach (DataRow row in dtSanction.Rows)
             {
-                DateTime monday, friday;
-                GetCurrentWeekBounds(out monday, out friday);
-                bool isChecked = ((CheckBox)sender).Checked;
-                DataTable dtSanction = (DataTable)Session["DataCompressedWorkHoursSanction"];
-                foreach (DataRow row in dtSanction.Rows)
+                string strStatus = Convert.ToString(row["Status"]).Trim();
+                if (strStatus.Equals("Rejected", StringComparison.OrdinalIgnoreCase))
                 {
-                    string strStatus = Convert.ToString(row["Status"]).Trim();
-                    if (strStatus.Equals("Rejected", StringComparison.OrdinalIgnoreCase))
-                    {
-                        row["SelectedRecords"] = "0";
-                        continue;
-                    }
-                    string strApplicationDate = dtSanction.Columns.Contains("ApplicationDate") ? Convert.ToString(row["ApplicationDate"]).Trim() : string.Empty;
-                    DateTime applicationDate;
-                    if (!string.IsNullOrEmpty(strApplicationDate) && TryParseGridDate(strApplicationDate, out applicationDate) && (applicationDate.Date < monday.Date || applicationDate.Date > friday.Date))
-                    {
-                        row["SelectedRecords"] = "0";
-                        continue;
-                    }
-                    row["SelectedRecords"] = isChecked ? "1" : "0";
+                    row["SelectedRecords"] = "0";
+                    continue;
                 }
-                Session["DataCompressedWorkHoursSanction"] = dtSanction;
-                gdCompressedWorkHoursSanctionView.DataSource = dtSanction.Copy();
-                gdCompressedWorkHoursSanctionView.DataBind();
-                CheckBox chkAll = (CheckBox)gdCompressedWorkHoursSanctionView.HeaderRow.Cells[0].FindControl("checkall");
-                chkAll.Checked = isChecked;
-                Session["SelectAllStatus"] = isChecked;
+                string strApplicationDate = dtSanction.Columns.Contains("ApplicationDate") ? Convert.ToString(row["ApplicationDate"]).Trim() : string.Empty;
+                DateTime applicationDate;
+                if (!string.IsNullOrEmpty(strApplicationDate) && TryParseGridDate(strApplicationDate, out applicationDate) && (applicationDate.Date < monday.Date || applicationDate.Date > friday.Date))
+                {
+                    row["SelectedRecords"] = "0";
+                    continue;
+                }
+                row["SelectedRecords"] = isChecked ? "1" : "0";
             }
-            catch (Exception)
-            {
-                throw;
-            }
+            Session["DataCompressedWorkHoursSanction"] = dtSanction;
+            gdCompressedWorkHoursSanctionView.DataSource = dtSanction.Copy();
+            gdCompressedWorkHoursSanctionView.DataBind();
+            CheckBox chkAll = (CheckBox)gdCompressedWorkHoursSanctionView.HeaderRow.Cells[0].FindControl("checkall");
+            chkAll.Checked = isChecked;
+            Session["SelectAllStatus"] = isChecked;
         }
 
         protected void btn_Pending_Click(object sender, EventArgs e)
