@@ -907,7 +907,8 @@ namespace ASP {
                     dtSanction.DefaultView.RowFilter = "SelectedRecords=1";
                     DataTable dtMail = dtSanction.DefaultView.ToTable();
                     dtSanction.DefaultView.RowFilter = string.Empty;
-                    for (int i = 0; i < dtMail.Rows.Count; i++)
+                    bool blnAnyUpdated = dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0 && Convert.ToInt16(dsResult.Tables[0].Rows[0]["UpdateCount"]) > 0;
+                    for (int i = 0; blnAnyUpdated && i < dtMail.Rows.Count; i++)
                     {
                         int intCWHId = 0;
                         string strEmployeeId = string.Empty;

@@ -155,6 +155,7 @@ public class SanctionPageTests
         html = site.Host.Run(Query("All"), form.Post("ctl00$MainContent$btnApproved"));
         Assert.Contains("alert('The record has been already processed. Cannot modify the status.');", html);
         Assert.Equal("Pending||", Stored(7).Substring(0, 9));
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(site.MailDir, "new")).Length);
 
         site.Host.AppSetting("CWH_AllowedApprovalDays", (((int)DateTime.Today.DayOfWeek + 1) % 7).ToString());
         try
