@@ -1013,7 +1013,7 @@ namespace ASP {
                                 mail.CC.Add(new MailAddress(strCWHEmailID));
                             }
                         }
-                        else if (strCWHStatus == "Forwarded" && strEmailIdReportingTo == strEmailIdSanctioningAuthority)
+                        else if ((strCWHStatus == "Pending" || strCWHStatus == "Forwarded") && strEmailIdReportingTo == strEmailIdSanctioningAuthority)
                         {
                             mail.To.Add(new MailAddress(strEmailIdReportingTo));
                             if (!string.IsNullOrEmpty(strCWHEmailID))

@@ -170,6 +170,13 @@ public class SanctionPageTests
         }
         Assert.Contains("alert('Action is allowed only on " + DateTime.Today.AddDays(1).DayOfWeek + " as per company policy.');", html);
         Assert.Equal("Approved|Fine by me|1|11", Stored(1));
+
+        // Basil's reporting-to person is also his sanctioning authority: a Pending mail goes to him.
+        form = new Form(site.Host.Run(Query("All"), null, "BindCompressedWorkHoursSanctionDetails"));
+        form.Fields[Grid + "ctl02$deletethis"] = "on";
+        html = site.Host.Run(Query("All"), form.Post("ctl00$MainContent$btnPending"));
+        Assert.Contains("alert('Saved successfully and the mail has been sent.');", html);
+        Assert.Single(Directory.GetFiles(Path.Combine(site.MailDir, "new")).Select(File.ReadAllText), mail => Regex.IsMatch(mail, "(?m)^To: approver@example.com\\r?$"));
     }
 
     [Fact]
