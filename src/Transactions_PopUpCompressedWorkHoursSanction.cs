@@ -930,6 +930,7 @@ namespace ASP {
                         strScheduleOut = dtMail.Columns.Contains("ToDate") ? Convert.ToString(row["ToDate"]) : Convert.ToString(row["ScheduleOut"]);
                         strRequiredWorkHours = dtMail.Columns.Contains("CompressedWorkHour") ? Convert.ToString(row["CompressedWorkHour"]) : Convert.ToString(row["RequiredWorkHours"]);
                         strReason = dtMail.Columns.Contains("Reason") ? Convert.ToString(row["Reason"]) : Convert.ToString(row["CompressedWorkHours_Reason"]);
+                        EmployeeAutoId = 0;
                         DataSet dsEmployee = objCommon.getEmployeeAutoId(strEmployeeId);
                         if (dsEmployee.Tables.Count > 0 && dsEmployee.Tables[0].Rows.Count > 0 && dsEmployee.Tables[0].Rows[0]["Employee_Id"] != null)
                         {
