@@ -908,6 +908,7 @@ namespace ASP {
                     DataTable dtMail = dtSanction.DefaultView.ToTable();
                     dtSanction.DefaultView.RowFilter = string.Empty;
                     bool blnAnyUpdated = dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0 && Convert.ToInt16(dsResult.Tables[0].Rows[0]["UpdateCount"]) > 0;
+                    bool blnAllMailsSent = true;
                     for (int i = 0; blnAnyUpdated && i < dtMail.Rows.Count; i++)
                     {
                         int intCWHId = 0;
@@ -955,6 +956,7 @@ namespace ASP {
                             strEmailIdReportingTo = Convert.ToString(dsEmailIdOfReportingTo.Tables[0].Rows[0]["EmailId"]);
                         }
                         SendMail(intCWHId, strCWHEmailId, strEmailIdReportingTo, strEmailIdSanctioningAuthority, strEmployeeId, strEmployeeName, strEntryDate, strScheduleIn, strScheduleOut, strRequiredWorkHours, strReason, Status, strParentId, strRemarks, strFormattedDate);
+                        blnAllMailsSent = blnAllMailsSent && blnCheckEmail;
                     }
                     if (dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0)
                     {
@@ -964,7 +966,7 @@ namespace ASP {
                         if (isUpdated)
                         {
                             Session["DataCompressedWorkHoursSanction"] = null;
-                            string alertKey = blnCheckEmail ? "Alert_SavedSuccessfullyManualApproval" : "Alert_SavedSuccessfullyManualApprovalNot";
+                            string alertKey = blnAllMailsSent ? "Alert_SavedSuccessfullyManualApproval" : "Alert_SavedSuccessfullyManualApprovalNot";
                             string script = "<script language=\"javascript\">";
                             script = script + "alert('" + rm.GetString(alertKey, ci) + "');location.replace('TA_UI_Transactions_CompressedWorkHoursApproval.aspx');";
                             script += "</script>";
