@@ -907,9 +907,9 @@ namespace ASP {
                     dtSanction.DefaultView.RowFilter = "SelectedRecords=1";
                     DataTable dtMail = dtSanction.DefaultView.ToTable();
                     dtSanction.DefaultView.RowFilter = string.Empty;
-                    bool blnAnyUpdated = dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0 && Convert.ToInt16(dsResult.Tables[0].Rows[0]["UpdateCount"]) > 0;
+                    bool isUpdated = dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0 && Convert.ToInt16(dsResult.Tables[0].Rows[0]["UpdateCount"]) > 0;
                     bool blnAllMailsSent = true;
-                    for (int i = 0; blnAnyUpdated && i < dtMail.Rows.Count; i++)
+                    for (int i = 0; isUpdated && i < dtMail.Rows.Count; i++)
                     {
                         int intCWHId = 0;
                         string strEmployeeId = string.Empty;
@@ -961,7 +961,6 @@ namespace ASP {
                     if (dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0)
                     {
                         statusProcess = true;
-                        bool isUpdated = Convert.ToInt16(dsResult.Tables[0].Rows[0]["UpdateCount"]) > 0;
                         bool isProcessed = Convert.ToInt16(dsResult.Tables[0].Rows[0]["ProcessedDataCount"]) > 0;
                         if (isUpdated)
                         {
